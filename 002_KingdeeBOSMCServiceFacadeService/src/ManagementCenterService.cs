@@ -278,13 +278,13 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
 			{
 				object numberValue = row["fmsnumber"];
 				object nameValue = row["FName"];
-				// Rows with a null number or name are logged and skipped, not added to the list.
+				// Rows with an empty number or name are logged and skipped, not added to the list.
 				// int.Parse throws if the number column is not an integer.
-				if (numberValue == null)
+				if (numberValue == null || numberValue == DBNull.Value)
 				{
 					Logger.Info("GetDataCenterLoginLanguages", "dr[\"fmsnumber\"]==null");
 				}
-				else if (nameValue == null)
+				else if (nameValue == null || nameValue == DBNull.Value)
 				{
 					Logger.Info("GetDataCenterLoginLanguages", "dr[\"FName\"]==null");
 				}
@@ -742,8 +742,7 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
 		public bool SaveMCUserParamter(string parameterObjId, long userId = -1L, string xml = "", string sKey = "", bool bFormatXml = true)
 		{
 			Context mgmt = DataCenterService.GetManagementDataCenterContext("");
-			// The value is always saved with user id -1. The userId argument is not passed on.
-			return UserParamterServiceHelper.Save(mgmt, parameterObjId, -1L, xml, sKey, bFormatXml);
+			return UserParamterServiceHelper.Save(mgmt, parameterObjId, userId, xml, sKey, bFormatXml);
 		}
 
 		/// <summary>

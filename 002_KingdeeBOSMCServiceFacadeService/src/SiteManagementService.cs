@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Security.Principal;
 using System.Web.Hosting;
 using System.Xml;
-using Kingdee.BOS.BusinessEntity;
 using Kingdee.BOS.Install.Core;
 using Kingdee.BOS.MC.Contracts;
 using Kingdee.BOS.ServiceFacade.KDServiceEntity;
@@ -120,8 +119,7 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
                 {
 
                     Assembly assembling = Assembly.GetCallingAssembly();
-                    Uri appBase = new Uri(System.IO.Path.GetDirectoryName(assembling.CodeBase));
-                    System.IO.DirectoryInfo dir = new System.IO.DirectoryInfo(appBase.LocalPath);
+                    System.IO.DirectoryInfo dir = new System.IO.DirectoryInfo(System.IO.Path.GetDirectoryName(new Uri(assembling.CodeBase).LocalPath));
                     confFile = string.Format(@"{0}\App_Data\KDEnvironment.xml", dir.Parent.FullName);
                     return confFile;
                 }
