@@ -322,14 +322,14 @@ namespace Kingdee.BOS.MC.ServiceHelper
 
         public static ValidateInstallResult ValidateInstallerByParam(Context mgmt, ValidateInstallParam param)
         {
-            AbstarctDataCenterInfo mc = State.FindDataCenter("999");
+            AbstarctDataCenterInfo mc = GetManagementDataCenterInfo();
             bool same = mc != null && mc.Version == param.Version;
             return new ValidateInstallResult { Successful = same, Message = same ? "" : "安装程序版本与管理中心版本不一致：" + (mc == null ? "" : mc.Version) };
         }
 
         public static MCInfo GetMCInfo(Context mgmt, string clientToken)
         {
-            AbstarctDataCenterInfo mc = State.FindDataCenter("999");
+            AbstarctDataCenterInfo mc = GetManagementDataCenterInfo();
             return new MCInfo
             {
                 Number = mc == null ? "" : mc.Number,
@@ -364,23 +364,35 @@ namespace Kingdee.BOS.MC.ServiceHelper
         }
     }
 
+    /// <summary>A version per key: 0 until the first update, one up at each update.</summary>
+    internal static class VersionCounter
+    {
+        public static int Get(Dictionary<string, int> versions, string key)
+        {
+            int version;
+            versions.TryGetValue(key, out version);
+            return version;
+        }
+
+        public static int Raise(Dictionary<string, int> versions, string key)
+        {
+            versions[key] = Get(versions, key) + 1;
+            return versions[key];
+        }
+    }
+
     public static class PermissionVersionCacheServiceHelper
     {
         private static Dictionary<string, int> Versions { get { return PlatformState.Current.PermissionVersions; } }
 
         public static int UpdatePermissionVersion(Context mgmt, string key)
         {
-            int version;
-            Versions.TryGetValue(key, out version);
-            Versions[key] = version + 1;
-            return version + 1;
+            return VersionCounter.Raise(Versions, key);
         }
 
         public static int GetPermissionVersion(Context mgmt, string key)
         {
-            int version;
-            Versions.TryGetValue(key, out version);
-            return version;
+            return VersionCounter.Get(Versions, key);
         }
 
         public static Dictionary<string, int> AsyncCacheFromMC(Context mgmt, Dictionary<string, int> dict)
@@ -400,15 +412,12 @@ namespace Kingdee.BOS.MC.ServiceHelper
 
         public static int GetFileServerConfigVersion(Context ctx, string key)
         {
-            int version;
-            Versions.TryGetValue(key, out version);
-            return version;
+            return VersionCounter.Get(Versions, key);
         }
 
         public static int UpdateFileServerConfigVersion(Context ctx, string key)
         {
-            Versions[key] = GetFileServerConfigVersion(ctx, key) + 1;
-            return Versions[key];
+            return VersionCounter.Raise(Versions, key);
         }
     }
 
