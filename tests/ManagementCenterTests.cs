@@ -176,7 +176,12 @@ namespace K3Cloud.Tests
             Assert.False(Service.CanGetScheduleByDataCenterId("dcS", "jobA", 10));
             Service.CancelSign("dcS", "JOBB");
             Assert.True(Service.CanGetScheduleByDataCenterId("dcS", "jobA", 10));
+
+            Assert.True(Service.CanGetScheduleByDataCenterId("dcT", "jobC", 10));
+            Service.CancelSign("dcS", "jobC");
+            Assert.False(Service.CanGetScheduleByDataCenterId("dcT", "jobD", 10));
             Service.CancelSign("dcS", "jobA");
+            Service.CancelSign("dcT", "jobC");
         }
 
         [Fact]

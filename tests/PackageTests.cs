@@ -54,12 +54,18 @@ namespace K3Cloud.Tests
             var arg = new InstallationArg { BatchNum = "I1", ImportArg = new ImportArg { PkgUri = PackageFile("mc.kdpkg"), NeedImportPkgs = L("mc") } };
             var result = Service.InstallMCPkg(Mgmt, arg);
             Assert.Equal(OpeResult.Success, result.Result);
-            Assert.Contains(result.ResultMsgs, m => m.Text.Contains("mc"));
+            Assert.Single(result.ResultMsgs, m => m.Text == "已导入程序包：mc");
+            Assert.Single(result.ResultMsgs, m => m.Text == "程序包mc已在数据中心999启用");
             Assert.Equal("mc", State.InstalledPackages.Single(p => p.DataCenterId == "999").PkgId);
             var info = Reported("INFO");
             Assert.Contains("Begin Install MC DataModel", info.First());
             Assert.Contains("Finish Install MC DataModel", info.Last());
+            Assert.Contains(KD.Progress, p => p.Key == 50);
             Assert.Contains(KD.Progress, p => p.Key == 60);
+
+            result = Service.InstallMCPkg(Mgmt, new InstallationArg { BatchNum = "I2", ImportArg = new ImportArg { PkgUri = "/no/such.kdpkg", NeedImportPkgs = L("x") } });
+            Assert.Equal(OpeResult.Fail, result.Result);
+            Assert.Contains("程序包文件不存在", result.ResultMsgs.Single().Text);
 
             Assert.True(Service.InstallMCPackage(Mgmt, new[] { "mc2.kdpkg" }, new Stream[] { new MemoryStream(new byte[] { 1 }) }));
             Assert.Contains(State.InstalledPackages, p => p.PkgId == "mc2");

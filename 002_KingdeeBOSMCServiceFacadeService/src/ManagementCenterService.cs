@@ -854,15 +854,16 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
 			// interleave with a claim.
 			lock (lockObject)
 			{
-				if (backgroundJobSignIn.ContainsKey(backgroundJobTag))
-				{
-					backgroundJobSignIn.Remove(backgroundJobTag);
-				}
 				// The data center is freed only if this tag is its owner, compared without regard
 				// to case. A tag that does not own it cannot release another job's claim.
 				if (dcIdCache.ContainsKey(dcId) && backgroundJobTag.EqualsIgnoreCase(dcIdCache[dcId]))
 				{
 					dcIdCache.Remove(dcId);
+				}
+				// The tag's heartbeat is dropped only if it owns no other data center.
+				if (backgroundJobSignIn.ContainsKey(backgroundJobTag) && !dcIdCache.Values.Contains(backgroundJobTag))
+				{
+					backgroundJobSignIn.Remove(backgroundJobTag);
 				}
 			}
 		}

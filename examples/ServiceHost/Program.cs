@@ -59,7 +59,7 @@ namespace ServiceHost
             catch (Exception ex)
             {
                 Exception inner = ex is TargetInvocationException && ex.InnerException != null ? ex.InnerException : ex;
-                return "error: " + inner.Message;
+                return "error: " + string.Join(" ", inner.Message.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries));
             }
         }
     }

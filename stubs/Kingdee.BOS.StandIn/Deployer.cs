@@ -102,13 +102,18 @@ namespace Kingdee.BOS.MC.Contracts
         {
             ImportResult result = arg.Result ?? new ImportResult();
             arg.Result = result;
+            void Add(int progress, Msg msg)
+            {
+                result.AddMsg(progress, msg);
+                arg.Installation?.Result?.RaiseAddedMsg(msg);
+            }
             long size = 0;
             if (!string.IsNullOrWhiteSpace(arg.PkgUri))
             {
                 if (!File.Exists(arg.PkgUri))
                 {
                     result.Result = OpeResult.Fail;
-                    result.AddMsg(100, Message(MsgType.Error, "程序包文件不存在：" + arg.PkgUri));
+                    Add(100, Message(MsgType.Error, "程序包文件不存在：" + arg.PkgUri));
                     return result;
                 }
                 size = new FileInfo(arg.PkgUri).Length;
@@ -120,7 +125,7 @@ namespace Kingdee.BOS.MC.Contracts
             for (int i = 0; i < arg.NeedImportPkgs.Count; i++)
             {
                 Record(arg.NeedImportPkgs[i], size);
-                result.AddMsg((i + 1) * 100 / arg.NeedImportPkgs.Count, Message(MsgType.Info, "已导入程序包：" + arg.NeedImportPkgs[i]));
+                Add((i + 1) * 100 / arg.NeedImportPkgs.Count, Message(MsgType.Info, "已导入程序包：" + arg.NeedImportPkgs[i]));
             }
             result.Result = OpeResult.Success;
             return result;

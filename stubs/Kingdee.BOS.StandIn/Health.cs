@@ -244,7 +244,7 @@ namespace Kingdee.BOS.MC.ServiceHelper
     {
         public static Dictionary<string, string> GetAllVerInfos(Context ctx, string tagId)
         {
-            return PlatformState.Current.DataVersions.Where(v => string.IsNullOrEmpty(tagId) || v.TagId == tagId).ToDictionary(v => v.Key, v => v.Version);
+            return PlatformState.Current.DataVersions.Where(v => string.IsNullOrEmpty(tagId) || v.TagId == tagId).GroupBy(v => v.Key).ToDictionary(g => g.Key, g => g.Last().Version);
         }
     }
 

@@ -502,9 +502,9 @@ namespace Kingdee.BOS.MC.ServiceHelper
     {
         public static ReportResult ReportUploadProgress(Context ctx, FileUploadProgress progress)
         {
+            int percent = progress.TotalSize <= 0 ? 0 : (int)(progress.UploadedSize * 100 / progress.TotalSize);
             PlatformState.Current.UploadProgress.RemoveAll(p => p.FileId == progress.FileId);
             PlatformState.Current.UploadProgress.Add(progress);
-            int percent = progress.TotalSize <= 0 ? 0 : (int)(progress.UploadedSize * 100 / progress.TotalSize);
             return new ReportResult { FileId = progress.FileId, Percent = percent, Completed = percent >= 100, Successful = true, Message = "" };
         }
     }

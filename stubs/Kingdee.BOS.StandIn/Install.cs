@@ -46,6 +46,11 @@ namespace Kingdee.BOS.Install.Core
         {
             Progress = progress;
             ResultMsgs.Add(msg);
+            RaiseAddedMsg(msg);
+        }
+
+        public void RaiseAddedMsg(Msg msg)
+        {
             AddedMsg?.Invoke(this, new AddedMsgEventArgs { Msg = msg });
         }
     }
@@ -62,6 +67,9 @@ namespace Kingdee.BOS.Install.Core
         public List<string> NeedImportPkgs { get; set; } = new List<string>();
         [JsonIgnore]
         public ImportResult Result { get; set; }
+        /// <summary>The installation this import is part of; its result hears the import's messages too.</summary>
+        [JsonIgnore]
+        public InstallationArg Installation { get; set; }
     }
 
     public class StartPkgInfo
@@ -106,7 +114,12 @@ namespace Kingdee.BOS.Install.Core
     {
         public string BatchNum { get; set; }
         public bool IgnoreWarning { get; set; }
-        public ImportArg ImportArg { get; set; }
+        private ImportArg importArg;
+        public ImportArg ImportArg
+        {
+            get { return importArg; }
+            set { importArg = value; if (value != null) value.Installation = this; }
+        }
         public StartArg StartArg { get; set; }
         [JsonIgnore]
         public InstallationResult Result { get; set; }
