@@ -9,7 +9,7 @@ using Kingdee.BOS.StandIn;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
-namespace K3Cloud.Tests
+namespace Program.Tests
 {
     public class HealthCenterTests : ServiceTests
     {
@@ -72,8 +72,8 @@ namespace K3Cloud.Tests
 
             State.HealthData.Add(new HealthDataRow { HostId = "n1", HostType = "web", DataType = "cpu", Data = new Dictionary<string, object> { { "value", 42 } } });
             Assert.Equal(42, (int)JArray.Parse(service.GetHealthCenterDatas("n1", "web", "cpu", "{}").Result).Single()["value"]);
-            State.Products.Add(new KDSimpleProductRow { Number = "K3", Name = "云", Version = "8.1" });
-            Assert.Equal("8.1", (string)JObject.Parse(service.GetProductInfos())["K3"]["Version"]);
+            State.Products.Add(new KDSimpleProductRow { Number = "ERP", Name = "云", Version = "8.1" });
+            Assert.Equal("8.1", (string)JObject.Parse(service.GetProductInfos())["ERP"]["Version"]);
             Assert.Equal(2, (int)JObject.Parse(service.GetCloudReportData())["NodeCount"]);
         }
 

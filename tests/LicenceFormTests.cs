@@ -10,7 +10,7 @@ using System.Xml;
 using K3CloudFACheck;
 using Xunit;
 
-namespace K3Cloud.Tests
+namespace Program.Tests
 {
     public class LicenceFormTests
     {

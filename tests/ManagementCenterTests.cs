@@ -12,7 +12,7 @@ using Kingdee.BOS.StandIn;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
-namespace K3Cloud.Tests
+namespace Program.Tests
 {
     public class ManagementCenterTests : ServiceTests
     {
@@ -119,9 +119,9 @@ namespace K3Cloud.Tests
         [Fact]
         public void AppServersInstallersAndDeploySites()
         {
-            State.DeployItems.Add(new DeployItem { DataCenterId = "100001", HostName = "web01", SiteName = "K3Cloud", DisplayName = "k3cloud" });
-            State.DeployItems.Add(new DeployItem { DataCenterId = "100002", HostName = "web02", SiteName = "K3Cloud", DisplayName = "k3cloud" });
-            Assert.True(Service.RegistBusinessAppServer("web01", "127.0.0.1", "http://localhost/k3cloud").Successful);
+            State.DeployItems.Add(new DeployItem { DataCenterId = "100001", HostName = "web01", SiteName = "ERP", DisplayName = "erp" });
+            State.DeployItems.Add(new DeployItem { DataCenterId = "100002", HostName = "web02", SiteName = "ERP", DisplayName = "erp" });
+            Assert.True(Service.RegistBusinessAppServer("web01", "127.0.0.1", "http://localhost/erp").Successful);
             Assert.True(Service.ValidateInstallerByParam(new ValidateInstallParam { Version = "8.1.0" }).Successful);
             Assert.False(Service.ValidateInstallerByParam(new ValidateInstallParam { Version = "7.0.0" }).Successful);
             Assert.Equal(2, Service.GetMCInfo("token").DataCenterCount);

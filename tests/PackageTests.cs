@@ -9,7 +9,7 @@ using Kingdee.BOS.MC.ServiceFacade.KDServiceEntity;
 using Kingdee.BOS.MC.ServiceFacade.ServicesStub;
 using Xunit;
 
-namespace K3Cloud.Tests
+namespace Program.Tests
 {
 #pragma warning disable 618
     public class PackageTests : ServiceTests
@@ -96,10 +96,10 @@ namespace K3Cloud.Tests
             Assert.Equal(OpeResult.Success, Service.StartPkg(Mgmt, start).Result);
             Assert.Equal("p1", Service.GetInstalledPackages("100001").Single().PkgId);
 
-            var site = new SiteInfo { HostName = "web01", SiteName = "K3Cloud", VDName = "k3cloud" };
+            var site = new SiteInfo { HostName = "web01", SiteName = "ERP", VDName = "erp" };
             var applied = Service.ApplyPkgsInSite(Mgmt, "S2", false, L("p1"), new InstallItem { DataCenterIds = L("100002"), DeployItems = { site } });
             Assert.Equal(OpeResult.Success, applied.Result);
-            Assert.Equal("k3cloud", Service.GetBizSites("100002").Single().VDName);
+            Assert.Equal("erp", Service.GetBizSites("100002").Single().VDName);
             Assert.Single(Service.GetBizSites());
             Assert.Equal(OpeResult.Fail, Service.ValidateToInstallPkg(Mgmt, "100001", new[] { new Manifest { Id = "p1", Version = "7.0.0" } }.ToList()).Result);
             Assert.Equal(OpeResult.Success, Service.ValidateToInstallPkg(Mgmt, "100001", new[] { new Manifest { Id = "p1", Version = "8.2.0" } }.ToList()).Result);
@@ -153,8 +153,8 @@ namespace K3Cloud.Tests
             var sites = new SiteManagementService(KD);
             string config = Path.Combine(Path.GetDirectoryName(typeof(SiteManagementService).Assembly.Location), "..", "App_Data", "KDEnvironment.xml");
             Func<int> count = () => { var doc = new XmlDocument(); doc.Load(config); return doc.SelectNodes("/KDEnvironment/WebServer[@HostName='bizhost']").Count; };
-            Assert.True(sites.RegisterBizSite("bizhost", "127.0.0.1", "K3Cloud", "k3cloud"));
-            Assert.True(sites.RegisterBizSite("BIZHOST", "127.0.0.1", "K3Cloud", "k3cloud"));
+            Assert.True(sites.RegisterBizSite("bizhost", "127.0.0.1", "ERP", "erp"));
+            Assert.True(sites.RegisterBizSite("BIZHOST", "127.0.0.1", "ERP", "erp"));
             Assert.Equal(1, count());
             Assert.True(sites.UnRegisterBizSite("bizhost", "", "", ""));
             Assert.Equal(0, count());
@@ -166,26 +166,26 @@ namespace K3Cloud.Tests
             var sites = new SiteManagementService(KD);
             State.Hosts.Add(new HostInfo { Name = "web01" });
             Assert.Equal("web01", sites.GetHosts(Mgmt).Result.Single().Name);
-            Assert.True(sites.CreateWebSite(Mgmt, "web01", "K3Cloud", 8080, "/srv/k3"));
+            Assert.True(sites.CreateWebSite(Mgmt, "web01", "ERP", 8080, "/srv/erp"));
             Assert.False(sites.CreateWebSite(Mgmt, "web01", "Other", 8080));
-            Assert.False(sites.CreateWebSite(Mgmt, "nohost", "K3Cloud", 80));
-            Assert.Equal("/srv/k3", sites.GetWebSites(Mgmt, "web01").Result.Single().PhysicalPath);
-            Assert.True(sites.CreateVirtualDirectory(Mgmt, "web01", "K3Cloud", "k3cloud", "/srv/k3/vd"));
-            Assert.Equal("k3cloud", sites.GetVDList(Mgmt, "web01", "K3Cloud").Result.Single().DisplayName);
-            Assert.True(sites.SetDefaultPage(Mgmt, "web01", "K3Cloud", "k3cloud", "index.html"));
-            Assert.True(sites.SetSiteDefaultPage(Mgmt, "web01", "K3Cloud", "k3cloud", "home.html"));
+            Assert.False(sites.CreateWebSite(Mgmt, "nohost", "ERP", 80));
+            Assert.Equal("/srv/erp", sites.GetWebSites(Mgmt, "web01").Result.Single().PhysicalPath);
+            Assert.True(sites.CreateVirtualDirectory(Mgmt, "web01", "ERP", "erp", "/srv/erp/vd"));
+            Assert.Equal("erp", sites.GetVDList(Mgmt, "web01", "ERP").Result.Single().DisplayName);
+            Assert.True(sites.SetDefaultPage(Mgmt, "web01", "ERP", "erp", "index.html"));
+            Assert.True(sites.SetSiteDefaultPage(Mgmt, "web01", "ERP", "erp", "home.html"));
             Assert.Equal("index.html", State.VirtualDirectories.Single().DefaultPage);
             Assert.Equal("home.html", State.Sites.Single().DefaultPage);
 
-            Assert.False(sites.ApplyExtPackage(Mgmt, "web01", "K3Cloud", "k3cloud", "ext", false).Result);
+            Assert.False(sites.ApplyExtPackage(Mgmt, "web01", "ERP", "erp", "ext", false).Result);
             Service.ImportPackage("ext.kdpkg", new MemoryStream(new byte[1]));
-            Assert.True(sites.ApplyExtPackage(Mgmt, "web01", "K3Cloud", "k3cloud", "ext", false).Result);
-            Assert.False(sites.ApplyExtPackage(Mgmt, "web01", "K3Cloud", "k3cloud", "ext", false).Result);
-            Assert.True(sites.ApplyExtPackage(Mgmt, "web01", "K3Cloud", "k3cloud", "ext", true).Result);
+            Assert.True(sites.ApplyExtPackage(Mgmt, "web01", "ERP", "erp", "ext", false).Result);
+            Assert.False(sites.ApplyExtPackage(Mgmt, "web01", "ERP", "erp", "ext", false).Result);
+            Assert.True(sites.ApplyExtPackage(Mgmt, "web01", "ERP", "erp", "ext", true).Result);
 
-            Assert.True(sites.RemoveVirtualDirectory(Mgmt, "web01", "K3Cloud", "k3cloud"));
-            Assert.False(sites.RemoveVirtualDirectory(Mgmt, "web01", "K3Cloud", "k3cloud"));
-            Assert.True(sites.RemoveWebsite(Mgmt, "web01", "K3Cloud"));
+            Assert.True(sites.RemoveVirtualDirectory(Mgmt, "web01", "ERP", "erp"));
+            Assert.False(sites.RemoveVirtualDirectory(Mgmt, "web01", "ERP", "erp"));
+            Assert.True(sites.RemoveWebsite(Mgmt, "web01", "ERP"));
             Assert.Empty(sites.GetWebSites(Mgmt, "web01").Result);
         }
     }

@@ -8,7 +8,7 @@ using Kingdee.BOS.ProductModel;
 using Newtonsoft.Json;
 using Xunit;
 
-namespace K3Cloud.Tests
+namespace Program.Tests
 {
     public class SmallServiceTests : ServiceTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-namespace K3Cloud.Tests
+namespace Program.Tests
 {
     /// <summary>A fresh platform state for each test: the management data center and two others.</summary>
     public abstract class ServiceTests

@@ -17,7 +17,7 @@ namespace K3CloudFACheck
 
         public MainForm()
         {
-            Text = "K/3 Cloud 云盾";
+            Text = "云盾";
             Controls.Add(new Label { Dock = DockStyle.Fill, Text = "许可到期日：" + myclass.OAVerSionData });
         }
     }

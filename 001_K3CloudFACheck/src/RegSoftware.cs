@@ -1,3 +1,4 @@
+using System.Windows.Forms;
 using Microsoft.Win32;
 
 namespace K3CloudFACheck
@@ -9,7 +10,7 @@ namespace K3CloudFACheck
     {
         public void RegistSoft(string startDate, string endDate)
         {
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\K3CloudFACheck"))
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\" + Application.ProductName))
             {
                 key.SetValue("StartDate", startDate);
                 key.SetValue("EndDate", endDate);
