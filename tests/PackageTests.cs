@@ -141,10 +141,13 @@ namespace Program.Tests
         [Fact]
         public void BusinessDataCenters()
         {
-            Assert.True(Service.CreateBusinessDC(new SqlServerDataCenterInfo { Id = "100003", Number = "003", Name = "新建" }));
+            var dc = new SqlServerDataCenterInfo { Id = "100003", Number = "003", Name = "新建", DBAUser = "dba", DBAPassword = "pw" };
+            Assert.True(Service.CreateBusinessDC(dc));
             Assert.Equal("100003", Service.GetDataCenterContextByNum("003").DBId);
             Assert.True(Service.DeleteBusinessDC(100003));
             Assert.Null(Service.GetDataCenterContextByNum("003"));
+            Assert.Equal("dba", dc.DBAUser);
+            Assert.Equal("pw", dc.DBAPassword);
         }
 
         [Fact]

@@ -78,7 +78,7 @@ namespace Program.Tests
             var service = new MCUserService(KD);
             var login = service.LoginMgtCenter("administrator", "888888", 1033);
             Assert.True(login.IsSuccess);
-            Assert.Equal(2052, login.Context.UserLocale.LCID);
+            Assert.Equal(1033, login.Context.UserLocale.LCID);
             Assert.False(service.LoginMgtCenter("Administrator", "wrong").IsSuccess);
             Assert.False(service.LoginMgtCenter("nobody", "888888").IsSuccess);
         }

@@ -25,7 +25,7 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
         /// <returns></returns>
         public LoginResult LoginMgtCenter(string username, string password, int lcid = 2052)
         {
-           return base.ValidateUser("", "999", username, password, 2052);            
+           return base.ValidateUser("", "999", username, password, lcid);            
         }
     }
 }

@@ -75,16 +75,16 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
 					// Each cache key combines the form id and the model type, so the same form
 					// under different model types keeps separate versions.
 					text = DomainModel.GetModelTypeCacheKey(formId, param.ModelTypeId);
+					// GetOrAdd hands every concurrent caller for a new area the same inner dictionary.
 					if (vers == null)
 					{
-						vers = new ConcurrentDictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+						vers = _dicCacheFormTypeVersion.GetOrAdd(param.CacheAraeKey, k => new ConcurrentDictionary<string, string>(StringComparer.OrdinalIgnoreCase));
 					}
 					// Every listed form gets the same version from param. An existing value is
 					// overwritten.
 					vers.AddOrUpdate(text, param.Version, (string k, string v) => param.Version);
-					// The outer entry is written again on each pass so that a newly created inner
-					// dictionary gets registered. When it already exists, this replaces it with
-					// the same instance.
+					// The outer entry is written again on each pass with the same instance that
+					// GetOrAdd registered.
 					_dicCacheFormTypeVersion.AddOrUpdate(param.CacheAraeKey, vers, (string k, ConcurrentDictionary<string, string> v) => vers);
 				}
 			}
@@ -108,9 +108,10 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
 				// An empty string, not null, means the area or the form has no recorded version.
 				return text;
 			}
-			if (vers.ContainsKey(modelTypeCacheKey))
+			string ver;
+			if (vers.TryGetValue(modelTypeCacheKey, out ver))
 			{
-				text = vers[modelTypeCacheKey];
+				text = ver;
 			}
 			return text;
 		}
@@ -143,11 +144,12 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
 				// Keys with no cached version stay in the result with the caller's value. Changed
 				// keys get the cached version. Keys whose version matches are removed, so the
 				// caller sees what differs plus what is unknown.
-				if (vers.ContainsKey(text))
+				string ver;
+				if (vers.TryGetValue(text, out ver))
 				{
-					if (vers[text] != dct[text])
+					if (ver != dct[text])
 					{
-						dct[text] = vers[text];
+						dct[text] = ver;
 					}
 					else
 					{
@@ -788,11 +790,11 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
 			{
 				// On public cloud the parameter holds a comma-separated list of ids, possibly
 				// wrapped in a Root element. The wrapper is stripped before the list is split.
-				string text = UserParamterServiceHelper.Load(mgmt, "AccId", -1L, "UserParameter");
+				string text = UserParamterServiceHelper.Load(mgmt, "AccId", -1L, "UserParameter") ?? string.Empty;
 				text = text.Replace("<Root>", "").Replace("</Root>", "").Replace("<Root/>", "")
 					.Replace("<Root />", "")
 					.Trim();
-				List<string> list = text.Split(',').ToList();
+				List<string> list = text.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList();
 				// An id already in the list is not saved again, and the method then returns false.
 				if (!list.Contains(dbid))
 				{

@@ -242,7 +242,7 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
             {
                 rs = iMCService.Start(mgmt, rs.Result.NeedImportedPackages, 1);
 
-                return true;
+                return rs.Successful;
             }
             return false;
 
@@ -603,10 +603,8 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
             List<DataCenterInfo.AbstarctDataCenterInfo> deleteDCInfo = new List<DataCenterInfo.AbstarctDataCenterInfo>();
             Context mgmt = DataCenterService.GetManagementDataCenterContext(string.Empty);
             var dc = DataCenterService.GetBusinessDataCenterInfo(datacenterId.ToString());
-            var ddc = dc as DataCenterInfo.SqlServerDataCenterInfo;
-            ddc.DBAUser = "sa";
-            ddc.DBAPassword = "sa";
-            deleteDCInfo.Add(ddc);
+            //用数据中心自己的DBA账号删除，不限数据库类型
+            deleteDCInfo.Add(dc);
             DataCenterService.DeleteDataCenter(mgmt, deleteDCInfo.ToArray());
             return true;
         }

@@ -94,6 +94,10 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
             if (serverNode != null)
             {
                 xmlDoc.SelectSingleNode("KDEnvironment").RemoveChild(serverNode);
+                if ((File.GetAttributes(config) & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
+                {
+                    File.SetAttributes(config, FileAttributes.Normal);
+                }
                 xmlDoc.Save(config);
             }
             return true;
