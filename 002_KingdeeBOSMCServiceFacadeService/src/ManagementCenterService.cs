@@ -75,7 +75,8 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
 					// Each cache key combines the form id and the model type, so the same form
 					// under different model types keeps separate versions.
 					text = DomainModel.GetModelTypeCacheKey(formId, param.ModelTypeId);
-					// GetOrAdd hands every concurrent caller for a new area the same inner dictionary.
+					// GetOrAdd registers a new area's inner dictionary and hands every concurrent
+					// caller that same instance. Areas are emptied, never removed, so it stays.
 					if (vers == null)
 					{
 						vers = _dicCacheFormTypeVersion.GetOrAdd(param.CacheAraeKey, k => new ConcurrentDictionary<string, string>(StringComparer.OrdinalIgnoreCase));
@@ -83,9 +84,6 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
 					// Every listed form gets the same version from param. An existing value is
 					// overwritten.
 					vers.AddOrUpdate(text, param.Version, (string k, string v) => param.Version);
-					// The outer entry is written again on each pass with the same instance that
-					// GetOrAdd registered.
-					_dicCacheFormTypeVersion.AddOrUpdate(param.CacheAraeKey, vers, (string k, ConcurrentDictionary<string, string> v) => vers);
 				}
 			}
 			return true;
