@@ -62,7 +62,6 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
 		/// <returns></returns>
 		public bool UpdateFormTypeVersion2MCAppCache(MetaVersionCacheParam param)
 		{
-			string text;
 			ConcurrentDictionary<string, string> vers;
 			// The area's inner dictionary is created only when at least one non-empty form id
 			// arrives. An empty or all-null Formids leaves the cache untouched and still returns
@@ -74,7 +73,7 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
 				{
 					// Each cache key combines the form id and the model type, so the same form
 					// under different model types keeps separate versions.
-					text = DomainModel.GetModelTypeCacheKey(formId, param.ModelTypeId);
+					string cacheKey = DomainModel.GetModelTypeCacheKey(formId, param.ModelTypeId);
 					// GetOrAdd registers a new area's inner dictionary and hands every concurrent
 					// caller that same instance. Areas are emptied, never removed, so it stays.
 					if (vers == null)
@@ -83,7 +82,7 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
 					}
 					// Every listed form gets the same version from param. An existing value is
 					// overwritten.
-					vers.AddOrUpdate(text, param.Version, (string k, string v) => param.Version);
+					vers.AddOrUpdate(cacheKey, param.Version, (k, v) => param.Version);
 				}
 			}
 			return true;
@@ -95,7 +94,7 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
 		/// <returns></returns>
 		public string GetFormTypeVersionFromMCAppCache(string areaCacheKey, string formId, int modelTypeId = 0)
 		{
-			string text = string.Empty;
+			string version = string.Empty;
 			ConcurrentDictionary<string, string> vers;
 			_dicCacheFormTypeVersion.TryGetValue(areaCacheKey, out vers);
 			// The key is built the same way as in UpdateFormTypeVersion2MCAppCache, so reads and
@@ -104,14 +103,14 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
 			if (vers == null)
 			{
 				// An empty string, not null, means the area or the form has no recorded version.
-				return text;
+				return version;
 			}
 			string ver;
 			if (vers.TryGetValue(modelTypeCacheKey, out ver))
 			{
-				text = ver;
+				version = ver;
 			}
-			return text;
+			return version;
 		}
 
 		/// <summary>
@@ -135,23 +134,23 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
 			}
 			// Keys are copied to a list first because entries of dct are updated or removed inside
 			// the loop.
-			List<string> list = dct.Keys.ToList();
-			for (int i = 0; i < list.Count; i++)
+			List<string> keys = dct.Keys.ToList();
+			for (int i = 0; i < keys.Count; i++)
 			{
-				string text = list[i];
+				string key = keys[i];
 				// Keys with no cached version stay in the result with the caller's value. Changed
 				// keys get the cached version. Keys whose version matches are removed, so the
 				// caller sees what differs plus what is unknown.
 				string ver;
-				if (vers.TryGetValue(text, out ver))
+				if (vers.TryGetValue(key, out ver))
 				{
-					if (ver != dct[text])
+					if (ver != dct[key])
 					{
-						dct[text] = ver;
+						dct[key] = ver;
 					}
 					else
 					{
-						dct.Remove(text);
+						dct.Remove(key);
 					}
 				}
 			}
@@ -238,7 +237,7 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
 
 		public AbstarctDataCenterInfo GetBusinessDataCenterInfo(Context mgmt, string dcId)
 		{
-			return DataCenterService.GetBusinessDataCenterInfo(dcId) as AbstarctDataCenterInfo;
+			return DataCenterService.GetBusinessDataCenterInfo(dcId);
 		}
 
 		public Context GetDataCenterContextByID(string dataCenterID)
@@ -251,7 +250,7 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
 			List<AbstarctDataCenterInfo> list = new List<AbstarctDataCenterInfo>();
 			foreach (string dataCenterId in lstDataCenterId)
 			{
-				list.Add(DataCenterService.GetBusinessDataCenterInfo(dataCenterId) as AbstarctDataCenterInfo);
+				list.Add(DataCenterService.GetBusinessDataCenterInfo(dataCenterId));
 			}
 			return list;
 		}
@@ -369,9 +368,8 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
 					where t.HostName.Equals(site.Computer, StringComparison.CurrentCultureIgnoreCase)
 					select t)
 				{
-					string pathAndQuery = new Uri(url).PathAndQuery;
-					string text = pathAndQuery.TrimStart('/').Split('/')[0];
-					if (CompareVDName(text, item.DisplayName))
+					string vdName = new Uri(url).PathAndQuery.TrimStart('/').Split('/')[0];
+					if (CompareVDName(vdName, item.DisplayName))
 					{
 						site.VDName = item.DisplayName;
 						site.SiteName = item.SiteName;
@@ -398,16 +396,16 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
 			{
 				target = "/";
 			}
-			Dictionary<string, string> dictionary = new Dictionary<string, string>();
-			dictionary.Add("/", "");
-			dictionary.Add("root", "");
-			if (dictionary.Keys.Contains(source))
+			Dictionary<string, string> rootNames = new Dictionary<string, string>();
+			rootNames.Add("/", "");
+			rootNames.Add("root", "");
+			if (rootNames.Keys.Contains(source))
 			{
-				source = dictionary[source];
+				source = rootNames[source];
 			}
-			if (dictionary.Keys.Contains(target))
+			if (rootNames.Keys.Contains(target))
 			{
-				target = dictionary[target];
+				target = rootNames[target];
 			}
 			return source.Equals(target, StringComparison.CurrentCultureIgnoreCase);
 		}
@@ -419,8 +417,7 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
 		public bool GetMCSysParameterValue(string key)
 		{
 			Context mgmt = DataCenterService.GetManagementDataCenterContext("");
-			bool mCSysParameterValue = ManagementCenterServiceHelper.GetMCSysParameterValue<bool>(mgmt, key);
-			return mCSysParameterValue;
+			return ManagementCenterServiceHelper.GetMCSysParameterValue<bool>(mgmt, key);
 		}
 
 		/// <summary>
@@ -446,17 +443,15 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
 			{
 				return new List<DataCenter>();
 			}
-			List<DataCenter> result;
-			IMCDataCenterService mCDataCenterService = ServiceFactory.GetService<IMCDataCenterService>(mgmt);
+			IMCDataCenterService service = ServiceFactory.GetService<IMCDataCenterService>(mgmt);
 			try
 			{
-				result = mCDataCenterService.GetDataCenterListForSite(mgmt, param);
+				return service.GetDataCenterListForSite(mgmt, param);
 			}
 			finally
 			{
-				ServiceFactory.CloseService(mCDataCenterService);
+				ServiceFactory.CloseService(service);
 			}
-			return result;
 		}
 
 		public List<DeployItem> GetAllDeploySites(string dcId)
@@ -575,29 +570,27 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
 					dcIdCache[dcId] = backgroundJobTag;
 					return true;
 				}
-				string text = dcIdCache[dcId];
+				string owner = dcIdCache[dcId];
 				// The current owner calling again keeps the slot. Its heartbeat was already
 				// refreshed above.
-				if (text == backgroundJobTag)
+				if (owner == backgroundJobTag)
 				{
 					return true;
 				}
 				// The owner's own heartbeat and interval decide whether its claim has gone stale,
 				// not the caller's values.
-				DateTime dateTime = backgroundJobSignIn[text];
-				DateTime now = DateTime.Now;
-				TimeSpan timeSpan = now - dateTime;
+				TimeSpan sinceLastCall = DateTime.Now - backgroundJobSignIn[owner];
 				// The owner is taken as gone after 1.5 times its interval in minutes without a
 				// call. For example, an interval of 10 gives 10 * 60 * 1.5 = 900 seconds. Under
 				// that threshold the caller is refused.
-				if (timeSpan.TotalSeconds >= (double)(scheduleIntervalCache[text] * 60) * 1.5)
+				if (sinceLastCall.TotalSeconds >= scheduleIntervalCache[owner] * 60 * 1.5)
 				{
 					dcIdCache[dcId] = backgroundJobTag;
 					// The old owner's heartbeat is dropped only if it owns no other data center,
 					// because one job tag can hold several data centers at once.
-					if (!dcIdCache.Values.Contains(text))
+					if (!dcIdCache.Values.Contains(owner))
 					{
-						backgroundJobSignIn.Remove(text);
+						backgroundJobSignIn.Remove(owner);
 					}
 					return true;
 				}
@@ -664,7 +657,7 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
 			{
 				// On public cloud, the data center with the lowest Number among those listed for
 				// the site is used. If there is none, the result is null.
-				DataCenter dataCenter = GetDataCenterListForSite(param).OrderBy((DataCenter t) => t.Number).FirstOrDefault();
+				DataCenter dataCenter = GetDataCenterListForSite(param).OrderBy(t => t.Number).FirstOrDefault();
 				if (dataCenter != null)
 				{
 					return dataCenter.Id;
@@ -679,18 +672,18 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
 			// The value is first looked up under this web server's host name. Only when that is
 			// blank is the first host returned by GetHosts tried.
 			string webServerHostName = PathServiceHelper.GetWebServerHostName();
-			string text = UserParamterServiceHelper.Load(mgmt, webServerHostName, -1L, "CPDataCenterID");
-			if (ObjectUtils.IsNullOrEmptyOrWhiteSpace(text))
+			string dataCenterId = UserParamterServiceHelper.Load(mgmt, webServerHostName, -1L, "CPDataCenterID");
+			if (ObjectUtils.IsNullOrEmptyOrWhiteSpace(dataCenterId))
 			{
-				SiteManagementService siteManagementService = new SiteManagementService(base.KDContext);
-				FacadeEntity.ResultInfo<List<HostInfo>> src = siteManagementService.GetHosts(mgmt);
-				webServerHostName = ((src != null && src.Result.Count > 0) ? src.Result[0].Name : "");
+				SiteManagementService siteManagementService = new SiteManagementService(KDContext);
+				FacadeEntity.ResultInfo<List<HostInfo>> hosts = siteManagementService.GetHosts(mgmt);
+				webServerHostName = (hosts != null && hosts.Result.Count > 0) ? hosts.Result[0].Name : "";
 				if (!webServerHostName.Equals(""))
 				{
-					text = UserParamterServiceHelper.Load(mgmt, webServerHostName, -1L, "CPDataCenterID");
+					dataCenterId = UserParamterServiceHelper.Load(mgmt, webServerHostName, -1L, "CPDataCenterID");
 				}
 			}
-			return text;
+			return dataCenterId;
 		}
 
 		public string GetSRMEnabledAcctId(DCListParam param)
@@ -698,7 +691,7 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
 			Context mgmt = DataCenterService.GetManagementDataCenterContext("");
 			if (DataCenterService.IsDeployAsPublicCloud(mgmt))
 			{
-				DataCenter dataCenter = GetDataCenterListForSite(param).OrderBy((DataCenter t) => t.Number).FirstOrDefault();
+				DataCenter dataCenter = GetDataCenterListForSite(param).OrderBy(t => t.Number).FirstOrDefault();
 				if (dataCenter != null)
 				{
 					return dataCenter.Id;
@@ -711,24 +704,23 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
 		private string GetSRMEnabledAcctIdForUnTenant(Context mgmt)
 		{
 			string webServerHostName = PathServiceHelper.GetWebServerHostName();
-			string text = UserParamterServiceHelper.Load(mgmt, webServerHostName, -1L, "SRMDataCenterID");
-			if (ObjectUtils.IsNullOrEmptyOrWhiteSpace(text))
+			string dataCenterId = UserParamterServiceHelper.Load(mgmt, webServerHostName, -1L, "SRMDataCenterID");
+			if (ObjectUtils.IsNullOrEmptyOrWhiteSpace(dataCenterId))
 			{
-				SiteManagementService siteManagementService = new SiteManagementService(base.KDContext);
-				FacadeEntity.ResultInfo<List<HostInfo>> src = siteManagementService.GetHosts(mgmt);
-				webServerHostName = ((src != null && src.Result.Count > 0) ? src.Result[0].Name : "");
+				SiteManagementService siteManagementService = new SiteManagementService(KDContext);
+				FacadeEntity.ResultInfo<List<HostInfo>> hosts = siteManagementService.GetHosts(mgmt);
+				webServerHostName = (hosts != null && hosts.Result.Count > 0) ? hosts.Result[0].Name : "";
 				if (!ObjectUtils.IsNullOrEmptyOrWhiteSpace(webServerHostName))
 				{
-					text = UserParamterServiceHelper.Load(mgmt, webServerHostName, -1L, "SRMDataCenterID");
+					dataCenterId = UserParamterServiceHelper.Load(mgmt, webServerHostName, -1L, "SRMDataCenterID");
 				}
 			}
 			// As a last resort, the value is read from the fixed "SVM_SystemParameter" object.
-			if (ObjectUtils.IsNullOrEmptyOrWhiteSpace(text))
+			if (ObjectUtils.IsNullOrEmptyOrWhiteSpace(dataCenterId))
 			{
-				webServerHostName = "SVM_SystemParameter";
-				text = UserParamterServiceHelper.Load(mgmt, webServerHostName, -1L, "SRMDataCenterID");
+				dataCenterId = UserParamterServiceHelper.Load(mgmt, "SVM_SystemParameter", -1L, "SRMDataCenterID");
 			}
-			return text;
+			return dataCenterId;
 		}
 
 		/// <summary>
@@ -788,16 +780,16 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
 			{
 				// On public cloud the parameter holds a comma-separated list of ids, possibly
 				// wrapped in a Root element. The wrapper is stripped before the list is split.
-				string text = UserParamterServiceHelper.Load(mgmt, "AccId", -1L, "UserParameter") ?? string.Empty;
-				text = text.Replace("<Root>", "").Replace("</Root>", "").Replace("<Root/>", "")
+				string storedIds = UserParamterServiceHelper.Load(mgmt, "AccId", -1L, "UserParameter") ?? string.Empty;
+				storedIds = storedIds.Replace("<Root>", "").Replace("</Root>", "").Replace("<Root/>", "")
 					.Replace("<Root />", "")
 					.Trim();
-				List<string> list = text.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList();
+				List<string> ids = storedIds.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList();
 				// An id already in the list is not saved again, and the method then returns false.
-				if (!list.Contains(dbid))
+				if (!ids.Contains(dbid))
 				{
-					list.Add(dbid);
-					return UserParamterServiceHelper.Save(mgmt, "AccId", -1L, string.Join(",", list), "UserParameter", true);
+					ids.Add(dbid);
+					return UserParamterServiceHelper.Save(mgmt, "AccId", -1L, string.Join(",", ids), "UserParameter", true);
 				}
 			}
 			else
