@@ -31,8 +31,7 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
             Context ctx = DataCenterService.GetManagementDataCenterContext("");
             Logger.Info("", prg);
             ReportResult rst = CloudOpeServiceHelper.ReportUploadProgress(ctx, p);
-            string rtn = KDObjectConverter.SerializeObject(rst);
-            return rtn;
+            return KDObjectConverter.SerializeObject(rst);
         }
     }
 

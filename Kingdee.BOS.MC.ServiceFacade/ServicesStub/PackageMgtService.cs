@@ -194,7 +194,7 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
                     DCItem = dcName
                 };
                 MCStubLogHelper.ReportInstall(alog);
-                return arg.Result as Kingdee.BOS.Install.Core.InstallationResult;
+                return arg.Result;
             }
             catch (Exception ex)
             {
@@ -465,9 +465,8 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
             }
             object _FieldValue = _Field.GetValue(p_Object);
 
-            if ((_FieldValue != null) && (_FieldValue is Delegate))
+            if (_FieldValue is Delegate _ObjectDelegate)
             {
-                Delegate _ObjectDelegate = (Delegate)_FieldValue;
                 return _ObjectDelegate.GetInvocationList();
             }
 
@@ -628,9 +627,7 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
                 Context mgctx = DataCenterService.GetManagementDataCenterContext(string.Empty);
                 PackageServiceHelper.Initialize(mgctx);
 
-                string retStr = "";
-                var ret = new Kingdee.BOS.ServiceFacade.KDServiceEntity.ResultInfo<string>(retStr, retStr, true);
-                return ret;
+                return new Kingdee.BOS.ServiceFacade.KDServiceEntity.ResultInfo<string>("", "", true);
             }
             catch (Exception ex)
             {
@@ -679,7 +676,6 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
             fs.Close();
             ms.Write(buffer, 0, buffer.Length);
             ms.Seek(0, SeekOrigin.Begin);
-            fs.Close();
             return ms;
         }
     }

@@ -40,17 +40,17 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
 
             var serverNodes = xmlDoc.DocumentElement.GetElementsByTagName("WebServer");
 
-            var exsited = false;
+            var existed = false;
             foreach (XmlNode serverNode in serverNodes)
             {
                 if (serverNode.Attributes["HostName"].Value.Equals(host,
                     StringComparison.CurrentCultureIgnoreCase))
                 {
-                    exsited = true;
+                    existed = true;
                     break;
                 }
             }
-            if (exsited == false)
+            if (!existed)
             {
                 XmlElement server = xmlDoc.CreateElement("WebServer");
                 var node = (XmlAttribute)xmlDoc.CreateNode(XmlNodeType.Attribute, "HostName", "");
@@ -118,18 +118,13 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
         {
             get
             {
-                string confFile = null;
                 if (!System.Web.Hosting.HostingEnvironment.IsHosted)
                 {
-
-                    Assembly assembling = Assembly.GetCallingAssembly();
-                    System.IO.DirectoryInfo dir = new System.IO.DirectoryInfo(System.IO.Path.GetDirectoryName(new Uri(assembling.CodeBase).LocalPath));
-                    confFile = string.Format(@"{0}\App_Data\KDEnvironment.xml", dir.Parent.FullName);
-                    return confFile;
+                    Assembly assembly = Assembly.GetCallingAssembly();
+                    System.IO.DirectoryInfo dir = new System.IO.DirectoryInfo(System.IO.Path.GetDirectoryName(new Uri(assembly.CodeBase).LocalPath));
+                    return string.Format(@"{0}\App_Data\KDEnvironment.xml", dir.Parent.FullName);
                 }
-                confFile = string.Format(@"{0}\App_Data\KDEnvironment.xml", AppDomain.CurrentDomain.BaseDirectory);
-
-                return confFile;
+                return string.Format(@"{0}\App_Data\KDEnvironment.xml", AppDomain.CurrentDomain.BaseDirectory);
             }
         }
 
@@ -182,7 +177,7 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
 
             var vds = ServiceFactory.GetService<IPackageService>(mmtx).GetVDList(mmtx, hostName, siteName);
 
-            IEnumerable<VirtualDirectoryInfo> webSites = vds.Select(item => new VirtualDirectoryInfo()
+            IEnumerable<VirtualDirectoryInfo> virtualDirectories = vds.Select(item => new VirtualDirectoryInfo()
             {
                 Name = item.Name,
                 PhysicalPath = item.PhysicalPath,
@@ -190,7 +185,7 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
                 Type = item.Type
             });
 
-            return new ResultInfo<List<VirtualDirectoryInfo>>("", webSites.ToList(), true);
+            return new ResultInfo<List<VirtualDirectoryInfo>>("", virtualDirectories.ToList(), true);
         }
 
         #endregion Host
