@@ -60,11 +60,7 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
                 node.Value = "All";
                 server.Attributes.Append(node);
                 xmlDoc.DocumentElement.AppendChild(server);
-                if ((File.GetAttributes(config) & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
-                {
-                    File.SetAttributes(config, FileAttributes.Normal);
-                }
-                xmlDoc.Save(config);
+                SaveConfig(xmlDoc);
             }
             return true;
         }
@@ -94,13 +90,21 @@ namespace Kingdee.BOS.MC.ServiceFacade.ServicesStub
             if (serverNode != null)
             {
                 xmlDoc.SelectSingleNode("KDEnvironment").RemoveChild(serverNode);
-                if ((File.GetAttributes(config) & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
-                {
-                    File.SetAttributes(config, FileAttributes.Normal);
-                }
-                xmlDoc.Save(config);
+                SaveConfig(xmlDoc);
             }
             return true;
+        }
+
+        /// <summary>
+        /// 保存环境配置文件，先去掉只读属性
+        /// </summary>
+        private static void SaveConfig(XmlDocument xmlDoc)
+        {
+            if ((File.GetAttributes(config) & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
+            {
+                File.SetAttributes(config, FileAttributes.Normal);
+            }
+            xmlDoc.Save(config);
         }
 
         private static string GetInstallPath()
